@@ -41,6 +41,21 @@ public partial class OpEdManager : MonoBehaviour {
 	//tap
 	public GameObject tapAreaObj;             //テキスト送り用ボタンオブジェ
 	public GameObject tapSkipObj;             //テキスト送りSKIP用ボタンオブジェ
+	//選択ボタン生成
+	private void SelectBtnInst() {
+		List<Entity_OpSet.Param> rows = entityOpSet.sheets [groupNow].list;
+		eveSelectID = rows [eventNow].selectID.Split ('|');
+		eveSelectWord = rows [eventNow].selectText.Split ('|');
+		selBtnDataNum = new int[eveSelectID.Length];
+		for (int i = 0; i < eveSelectID.Length; i++) {
+			int selNum = i;
+			selBtnDataNum [i] = rows.FindIndex (p => p.eventID.ToString () == eveSelectID [selNum]);
+			EventManager.SelectBtnMake (selectButton, selBtnParentObj, i, eveSelectWord [i], () => EventSelectButton (selNum));
+		}
+		selectFlag = true;
+	}
+
+
 	//煙
 	public GameObject smokeObj;
 	public GameObject smokeParentObj;
@@ -92,6 +107,10 @@ public partial class OpEdManager : MonoBehaviour {
 		oeMg = this;
 		paramObjImg = new Image[mainParam.Length];
 		paramColObjImg = new Image[mainParam.Length];
+		for (int i = 0; i < mainParam.Length; i++) {
+			paramObjImg [i] = paramObj [i].GetComponent<Image> ();
+			paramColObjImg [i] = paramColorObj [i].GetComponent<Image> ();
+		}
 	}
 
 
@@ -249,6 +268,12 @@ public partial class OpEdManager : MonoBehaviour {
 
 	//skipボタンか会話フレームをタップした時呼び出し
 	public void NextStepBtn() {
+		// A tap on a finished page that is not the last starts the next one.
+		if (textEnd) {
+			tapAreaObj.SetActive (false);
+			TextNext ();
+			return;
+		}
 		StartCoroutine (NextStepStart ());
 	}
 
