@@ -41,21 +41,6 @@ public partial class OpEdManager : MonoBehaviour {
 	//tap
 	public GameObject tapAreaObj;             //テキスト送り用ボタンオブジェ
 	public GameObject tapSkipObj;             //テキスト送りSKIP用ボタンオブジェ
-	//選択ボタン生成
-	private void SelectBtnInst() {
-		List<Entity_OpSet.Param> rows = entityOpSet.sheets [groupNow].list;
-		eveSelectID = rows [eventNow].selectID.Split ('|');
-		eveSelectWord = rows [eventNow].selectText.Split ('|');
-		selBtnDataNum = new int[eveSelectID.Length];
-		for (int i = 0; i < eveSelectID.Length; i++) {
-			int selNum = i;
-			selBtnDataNum [i] = rows.FindIndex (p => p.eventID.ToString () == eveSelectID [selNum]);
-			EventManager.SelectBtnMake (selectButton, selBtnParentObj, i, eveSelectWord [i], () => EventSelectButton (selNum));
-		}
-		selectFlag = true;
-	}
-
-
 	//煙
 	public GameObject smokeObj;
 	public GameObject smokeParentObj;
@@ -312,6 +297,21 @@ public partial class OpEdManager : MonoBehaviour {
 			Manager.mg.FadeStart (SCENE_ID.MAIN);
 
 		}
+	}
+
+
+	//選択ボタン生成
+	private void SelectBtnInst() {
+		List<Entity_OpSet.Param> rows = entityOpSet.sheets [groupNow].list;
+		eveSelectID = rows [eventNow].selectID.Split ('|');
+		eveSelectWord = rows [eventNow].selectText.Split ('|');
+		selBtnDataNum = new int[eveSelectID.Length];
+		for (int i = 0; i < eveSelectID.Length; i++) {
+			int selNum = i;
+			selBtnDataNum [i] = rows.FindIndex (p => p.eventID.ToString () == eveSelectID [selNum]);
+			EventManager.SelectBtnMake (selectButton, selBtnParentObj, i, eveSelectWord [i], () => EventSelectButton (selNum));
+		}
+		selectFlag = true;
 	}
 
 
