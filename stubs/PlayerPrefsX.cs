@@ -33,7 +33,6 @@ public static class PlayerPrefsX {
 		if (!PlayerPrefs.HasKey(key)) {
 			return Enumerable.Repeat(defaultValue, defaultSize).ToArray();
 		}
-		string saved = PlayerPrefs.GetString(key);
-		return saved == string.Empty ? new T[0] : saved.Split(',').Select(parse).ToArray();
+		return PlayerPrefs.GetString(key).Split(',').Select(parse).ToArray();
 	}
 }

@@ -43,7 +43,6 @@ namespace UnityEngine {
 			dst.transform.localPosition = src.transform.localPosition;
 			dst.transform.localScale = src.transform.localScale;
 			dst.transform.rotation = src.transform.rotation;
-			((RectTransform)dst.transform).sizeDelta = ((RectTransform)src.transform).sizeDelta;
 			map[src] = dst;
 			map[src.transform] = dst.transform;
 			foreach (Component c in src.components.Skip(1)) {

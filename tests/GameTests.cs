@@ -347,28 +347,20 @@ public class GameTests {
 		Assert.Equal(new[] { false, true, false }, Manager.mg.endingUnLockFlag);
 	}
 
-	// The first ending whose day and gauge ranges hold: day 3 is too soon for No.1, whatever the gauge.
+	// A gauge past a bound is clamped and ends the game with the first ending whose day and gauge
+	// ranges hold: day 3 is too soon for No.1, whatever the gauge.
 	[Theory]
-	[InlineData(2, 90, 20, "ありがたく食べる", 1)]
-	[InlineData(7, 10, 10, "言い訳する", 2)]
-	public void EndingIsTheFirstRowWhoseRangesHold(int day, int gauge, int eventId, string pick, int ending) {
+	[InlineData(2, 90, 20, "ありがたく食べる", 100, 1)]
+	[InlineData(7, 10, 10, "言い訳する", 0, 2)]
+	public void GaugeIsClampedAndTheEndingIsTheFirstRowWhoseRangesHold(int day, int gauge, int eventId, string pick, int clamped, int ending) {
 		Saved(day, new[] { gauge, 50, 50, 50 }, eventId);
-		Until(() => Shown("SelectBtn0"));
-		Scene.Run("tap " + pick);
-		Until(() => Manager.mg.sceneId == 30);
-		Assert.Equal(ending, EventManager.evMg.resultEndNow);
-	}
-
-	[Theory]
-	[InlineData(95, 20, "ありがたく食べる", 100)]
-	[InlineData(10, 10, "言い訳する", 0)]
-	public void GaugeIsClampedAtBothBoundsAndEndsTheGame(int gauge, int eventId, string pick, int clamped) {
-		Saved(0, new[] { gauge, 50, 50, 50 }, eventId);
 		Until(() => Shown("SelectBtn0"));
 		Scene.Run("tap " + pick);
 		Scene.Wait(0.6f);
 		Assert.Equal(clamped, EventManager.evMg.mainParam[0]);
 		Assert.True(EventManager.evMg.resultFlag);
+		Until(() => Manager.mg.sceneId == 30);
+		Assert.Equal(ending, EventManager.evMg.resultEndNow);
 	}
 
 	// Seen: 10, 20, 30, 50; closed: group 1; day 1 is before event 40; so only 160 is left.
