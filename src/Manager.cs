@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Text;
+using System.IO;
 using System.Collections;
 using UnityEngine.UI;
 
@@ -516,20 +517,24 @@ public class Manager : MonoBehaviour {
 
     IEnumerator ScreenShootShare()
     {
-        // The capture is written at the end of a frame, so the wait lets the file exist before it
-        // is shared.
+        // The capture is written some frames later, so the old file is removed first and the
+        // post waits until the new one exists.
+        string texture_url = Application.persistentDataPath + "/" + "screenShot.png";
+        File.Delete(texture_url);
         Application.CaptureScreenshot("screenShot.png");
 
         yield return new WaitForEndOfFrame();
 
         string context = "一途に恋して" + EventManager.evMg.totalDay + "日目のつぶやき\n" + "#永久ループ\n";
         string url = "Android版:" + gameGoogleURL;
-        string texture_url = Application.persistentDataPath + "/" + "screenShot.png";
 
         // Posting happens only on iOS and Android; elsewhere the screenshot is taken but nothing
         // is shared.
         if (Application.platform == RuntimePlatform.IPhonePlayer|| Application.platform == RuntimePlatform.Android)
         {
+            while (!File.Exists(texture_url)) {
+                yield return null;
+            }
             SocialConnector.PostMessage(SocialConnector.ServiceType.Default, context, url, texture_url);
         }
 

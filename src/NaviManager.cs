@@ -22,6 +22,7 @@ public class NaviManager : MonoBehaviour {
 	private Image textAreaImg;			//テキストエリアのイメージ
 
 	public bool closeFlag;				//ESC押し対応
+	private int naviCount;				//表示した吹き出しの数
 
 	private RectTransform maskTransform;
 
@@ -71,6 +72,7 @@ public class NaviManager : MonoBehaviour {
 		naviCharaTxt.text = string.Empty;
 		naviCharaObj.SetActive(true);
 		textAreaObj.SetActive(true);
+		naviCount++;
 		StartCoroutine (NaviStart(nameChange));
 	}
 
@@ -78,6 +80,7 @@ public class NaviManager : MonoBehaviour {
 		// Example: naviTime 2 gives icon open 1s, text area 0.5s, tip shown 10s, then close steps
 		// of 0.25s each.
 		float halfTime = naviTime / 2;
+		int naviNum = naviCount;
 		//キャラアイコンの開閉
 		iTween.ValueTo(charaImgObj, iTween.Hash (
 			"from", 0,
@@ -130,7 +133,10 @@ public class NaviManager : MonoBehaviour {
 		yield return new WaitForSeconds(naviTime * 5);
 
 		// halfTime has already been halved twice here, and NaviCloseStart halves it once more.
-		NaviClose(halfTime);
+		// A tip closed early and followed by a newer one is left to the newer tip's own close.
+		if (naviNum == naviCount) {
+			NaviClose(halfTime);
+		}
 	}
 
 
