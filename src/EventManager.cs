@@ -359,9 +359,9 @@ public class EventManager : MonoBehaviour {
 			GameObject tweenObj = paramObj [k];
 			if (mainParam [k] > paramBefore [k]) {
 				paramColObjImg [k].color = new Color (0f, 1f, 0f);
-				paramColObjImg [k].fillAmount = (float)mainParam [k] / (float)mainParamMax;
+				paramColObjImg [k].fillAmount = (float)mainParam [k] / mainParamMax;
 			} else if (mainParam [k] < paramBefore [k]) {
-				paramObjImg [k].fillAmount = (float)mainParam [k] / (float)mainParamMax;
+				paramObjImg [k].fillAmount = (float)mainParam [k] / mainParamMax;
 				paramColObjImg [k].color = new Color (1f, 0f, 0f);
 				tweenObj = paramColorObj [k];
 			} else {
@@ -429,7 +429,7 @@ public class EventManager : MonoBehaviour {
 
 
 	public void ParamGaugeInit(int i) {
-		paramObjImg [i].fillAmount = (float)mainParam [i] / (float)mainParamMax;
+		paramObjImg [i].fillAmount = (float)mainParam [i] / mainParamMax;
 		paramColObjImg [i].fillAmount = paramObjImg [i].fillAmount;
 	}
 

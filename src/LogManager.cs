@@ -116,7 +116,7 @@ public class LogManager : MonoBehaviour {
 		for (int i = 0; i < instNum; i++) {
 
 			if (endListWinInstFlag == false) {
-				instEndBtnObj [i] = Instantiate (endListBtnObj, endListBtnObj.transform.position, this.transform.rotation) as GameObject;
+				instEndBtnObj [i] = Instantiate (endListBtnObj, endListBtnObj.transform.position, this.transform.rotation);
 				instEndBtnObj [i].transform.localPosition = new Vector2 (0, 0 + centre * (dist / 2) + i * -dist);
 				// Passing false keeps the local position set just above instead of converting it
 				// to world space.
@@ -203,7 +203,7 @@ public class LogManager : MonoBehaviour {
 		for (int i = 0; i < instNum; i++) {
 
 			if (trpWinInstFlag == false) {
-				instTrpTxtObj [i] = Instantiate (trpTxtObj, trpTxtObj.transform.position, this.transform.rotation) as GameObject;
+				instTrpTxtObj [i] = Instantiate (trpTxtObj, trpTxtObj.transform.position, this.transform.rotation);
 				instTrpTxtObj [i].transform.localPosition = new Vector2 (0, 0 + centre * (dist / 2) + i * -dist);
 				instTrpTxtObj [i].transform.SetParent (trpMoveObj.transform, false);
 				instTrpTxtObj [i].name = "Trophy" + i;

@@ -48,7 +48,7 @@ public class NaviManager : MonoBehaviour {
 	}
 
 	private IEnumerator NaviLoopAct() {
-		while (Manager.mg.sceneId == (int)SCENE_ID.MAIN) {
+		while (Manager.mg.sceneId == SCENE_ID.MAIN) {
 			// closeFlag is cleared while a tip is playing and set again by NaviClose, so a tip
 			// that is still open is never restarted.
 			if (!naviCharaObj.activeSelf && !Manager.mg.fadeImgObj.activeSelf && closeFlag) {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public partial class OpEdManager : MonoBehaviour {
+public class OpEdManager : MonoBehaviour {
 	/// <summary>
 	/// Plays the opening story: pages of typed text, layered images, optional choice buttons that
 	/// shift four gauges, then a fade to MAIN.
@@ -392,7 +392,7 @@ public partial class OpEdManager : MonoBehaviour {
 			// main bar drops at once while the red bar tweens down.
 			if (mainParam [k] > paramBefore [k]) {
 				paramColObjImg [k].color = new Color (0f, 1f, 0f);
-				paramColObjImg [k].fillAmount = (float)mainParam [k] / (float)mainParamMax;
+				paramColObjImg [k].fillAmount = (float)mainParam [k] / mainParamMax;
 				//「＋」は通常gauge更新
 				iTween.ValueTo (paramObj [k], iTween.Hash (
 					"from", paramBefore [k],
@@ -402,7 +402,7 @@ public partial class OpEdManager : MonoBehaviour {
 					"onupdate", "GaugeAct",
 					"onupdatetarget", paramObj [k]));
 			} else if (mainParam [k] < paramBefore [k]) {
-				paramObjImg [k].fillAmount = (float)mainParam [k] / (float)mainParamMax;
+				paramObjImg [k].fillAmount = (float)mainParam [k] / mainParamMax;
 				paramColObjImg [k].color = new Color (1f, 0f, 0f);
 				//「-」は赤ゲージが更新
 				iTween.ValueTo (paramColorObj [k], iTween.Hash (

@@ -45,8 +45,8 @@ public class SelectBtn : MonoBehaviour {
 				}
 				// Example: change 20, max 100 gives ef 0.2, so Rate becomes efRate - 0.4 and
 				// MaxSize becomes efSize + 0.01.
-				float ef = (float)setParam[j] / (float)EventManager.evMg.mainParamMax;
-				EventManager.evMg.rpTimer [j].Rate = efRate - (ef * 2f); ;
+				float ef = (float)setParam[j] / EventManager.evMg.mainParamMax;
+				EventManager.evMg.rpTimer [j].Rate = efRate - (ef * 2f);
 				EventManager.evMg.rpUi [j].MaxSize = efSize + (ef * 0.05f);
 				EventManager.evMg.rpTimer [j].enabled = true;
 			}
