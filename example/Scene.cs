@@ -65,7 +65,7 @@ public static class Scene {
 		mg.titleSceneObj = Obj("Title", null);
 		mg.titleImgObj = Img("TitleImg", mg.titleSceneObj);
 		mg.touchScrObj = Txt("TouchText", mg.titleSceneObj, "画面をタッチしてね").gameObject;
-		Btn("TouchArea", mg.titleSceneObj, null, () => mg.LoadStart(10));
+		Btn("TouchArea", mg.titleSceneObj, null, () => mg.LoadStart(SCENE_ID.MAIN));
 
 		mg.loadSceneObj = Obj("Load", null);
 		Txt("LoadText", mg.loadSceneObj, "Now Loading...");
@@ -106,7 +106,7 @@ public static class Scene {
 		rs.totalDayTxt = Txt("TotalDay", mg.resultSceneObj, string.Empty);
 		rs.endNameTxt = Txt("EndName", mg.resultSceneObj, string.Empty);
 		rs.newIconObj = Txt("NewIcon", mg.resultSceneObj, "NEW").gameObject;
-		Btn("Back", mg.resultSceneObj, "もどる", () => mg.FadeStart(10));
+		Btn("Back", mg.resultSceneObj, "もどる", () => mg.FadeStart(SCENE_ID.MAIN));
 		Btn("ResultShare", mg.resultSceneObj, "シェア", mg.TwitterOpen);
 
 		mg.mesWinObj = Btn("MesWindow", null, null, mg.MesWindowClose);

@@ -172,7 +172,7 @@ public class LogManager : MonoBehaviour {
     public void EndEventPlay(int num)
     {
 		// Replaying an ending is only allowed from the menu scene.
-		if (Manager.mg.sceneId == 10)
+		if (Manager.mg.sceneId == SCENE_ID.MAIN)
 		{
 			Manager.mg.WindowAllClose();
 			EventManager.evMg.DemoEndingSelect(num);

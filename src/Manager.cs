@@ -244,7 +244,7 @@ public class Manager : MonoBehaviour {
                 break;
 
 			//メニューシーン	OPシーン・ゲーム中断時演出確認
-		    case 10:
+		    case SCENE_ID.MAIN:
 				if (OpFlag == false) {
 			    	SceneChange(15);
 				} else if (gamePlayFlag) {
@@ -433,7 +433,7 @@ public class Manager : MonoBehaviour {
 	//##フェード演出開始
     public void FadeStart(int scNum)
     {
-		if (scNum == 10 || scNum == 15 || scNum == 20) {
+		if (scNum == SCENE_ID.MAIN || scNum == 15 || scNum == 20) {
 			SoundManager.smg.SEPlay (1, 1.0f);
 		}
         StartCoroutine(FadeAct(scNum));

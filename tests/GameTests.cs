@@ -68,7 +68,7 @@ public class GameTests {
 		Scene.Wait(2.1f);
 		Until(() => Shown("SelectBtn0"));
 		Scene.Run("tap 一緒に行く");
-		Until(() => Manager.mg.sceneId == 10 && !Shown("Fade"));
+		Until(() => Manager.mg.sceneId == SCENE_ID.MAIN && !Shown("Fade"));
 	}
 
 	private static string Output(Action act) {
@@ -133,7 +133,7 @@ public class GameTests {
 		Assert.Contains("好感度(色): <> fill 0.60 green", Scene.Screen());
 		Assert.Contains("信頼(色): <> fill 0.55 red", Scene.Screen());
 		Assert.Equal("一途に恋して1日目", Txt("DayText"));
-		Until(() => Manager.mg.sceneId == 10 && !Shown("Fade"));
+		Until(() => Manager.mg.sceneId == SCENE_ID.MAIN && !Shown("Fade"));
 		Assert.True(PlayerPrefsX.GetBool("OpFlag", false));
 		string screen = Scene.Screen();
 		Assert.Contains("HelpText: \"ゲージが0か最大に", screen);
@@ -147,7 +147,7 @@ public class GameTests {
 		Scene.Run("tap オープニング");
 		Scene.Wait(0.25f);
 		Assert.InRange(Scene.Find("Fade").GetComponent<Image>().color.a, 0.4f, 0.6f);
-		Assert.Equal(10, Manager.mg.sceneId);
+		Assert.Equal(SCENE_ID.MAIN, Manager.mg.sceneId);
 		Scene.Wait(0.3f);
 		Assert.Equal(15, Manager.mg.sceneId);
 		Assert.InRange(Scene.Find("Fade").GetComponent<Image>().color.a, 0.8f, 1f);
@@ -343,7 +343,7 @@ public class GameTests {
 		Scene.Wait(1.2f);
 		Assert.Equal(25, Manager.mg.sceneId);
 		Until(() => Txt("MessageText") == "まだ、早いと思うの。");
-		Until(() => Manager.mg.sceneId == 10);
+		Until(() => Manager.mg.sceneId == SCENE_ID.MAIN);
 		Assert.Equal(new[] { false, true, false }, Manager.mg.endingUnLockFlag);
 	}
 
