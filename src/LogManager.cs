@@ -101,7 +101,7 @@ public class LogManager : MonoBehaviour {
 		// e.g. 3 buttons sit at 1, 0 and -1.
 		int instNum = Manager.mg.entityEndList.sheets [0].list.Count;
 		float dist = 1.00f;
-		int centre = 0 + (instNum - 1);
+		int centre = instNum - 1;
 
 		// Buttons are instantiated only on the first opening; later openings reuse them and only
 		// refresh their state, so the entity list must not change size afterwards.
@@ -117,7 +117,7 @@ public class LogManager : MonoBehaviour {
 
 			if (endListWinInstFlag == false) {
 				instEndBtnObj [i] = Instantiate (endListBtnObj, endListBtnObj.transform.position, this.transform.rotation);
-				instEndBtnObj [i].transform.localPosition = new Vector2 (0, 0 + centre * (dist / 2) + i * -dist);
+				instEndBtnObj [i].transform.localPosition = new Vector2 (0, centre * (dist / 2) + i * -dist);
 				// Passing false keeps the local position set just above instead of converting it
 				// to world space.
 				instEndBtnObj [i].transform.SetParent (endListMoveObj.transform, false);
@@ -191,7 +191,7 @@ public class LogManager : MonoBehaviour {
 
 		int instNum = Manager.mg.entityTrophyList.sheets [0].list.Count;
 		float dist = 1.00f;
-		int centre = 0 + (instNum - 1);
+		int centre = instNum - 1;
 
 		if (trpWinInstFlag == false) {
 			instTrpTxtObj = new GameObject[instNum];
@@ -204,7 +204,7 @@ public class LogManager : MonoBehaviour {
 
 			if (trpWinInstFlag == false) {
 				instTrpTxtObj [i] = Instantiate (trpTxtObj, trpTxtObj.transform.position, this.transform.rotation);
-				instTrpTxtObj [i].transform.localPosition = new Vector2 (0, 0 + centre * (dist / 2) + i * -dist);
+				instTrpTxtObj [i].transform.localPosition = new Vector2 (0, centre * (dist / 2) + i * -dist);
 				instTrpTxtObj [i].transform.SetParent (trpMoveObj.transform, false);
 				instTrpTxtObj [i].name = "Trophy" + i;
 			}

@@ -99,11 +99,9 @@ public class Manager : MonoBehaviour {
         totalLoopNum = PlayerPrefs.GetInt("totalLoopNum",0);
 
         //イベント解放データ
-        bool[] loadSaveData = new bool[entityEventList.sheets.Count];
-
         eventGroupFlag = new bool[entityEventList.sheets.Count];
 
-        loadSaveData = PlayerPrefsX.GetBoolArray("eventGroupFlag", false, entityEventList.sheets.Count);
+        bool[] loadSaveData = PlayerPrefsX.GetBoolArray("eventGroupFlag", false, entityEventList.sheets.Count);
         // Copies no more than both lengths allow, so a save from an older, shorter sheet list
         // leaves the new groups locked and a longer save is cut off.
         if (loadSaveData.Length < entityEventList.sheets.Count)
@@ -135,7 +133,6 @@ public class Manager : MonoBehaviour {
 
         //エンディングリストのonoff保持
         endingUnLockFlag = new bool[entityEndList.sheets[0].list.Count];
-        loadSaveData = new bool[entityEndList.sheets[0].list.Count];
 
         loadSaveData = PlayerPrefsX.GetBoolArray("endingUnLockFlag", false, entityEndList.sheets[0].list.Count);
         if (loadSaveData.Length < entityEndList.sheets[0].list.Count)

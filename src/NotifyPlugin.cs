@@ -14,15 +14,13 @@ public class NotifyPlugin : MonoBehaviour {
 
 
 	private void NotifyPluginAct() {
-		AndroidJavaObject localNotification = null;
-
 		string  title           = "永久恋愛";
 		string  subtitle        = "永久恋愛の時間だ！";
 		string  message         = "何度告白しても永久ループが終わらない！";
 		// 7 days × 86400 seconds.
 		int  interval        = 604800; //7日ごと
 
-		localNotification = new AndroidJavaObject("jp.my.localnotifyplugin.localNotification");
+		AndroidJavaObject localNotification = new AndroidJavaObject("jp.my.localnotifyplugin.localNotification");
 		if (localNotification != null) {
 			localNotification.Call("sendNotificationRepeat",  message , subtitle , title , interval,211042); 
 		}
@@ -30,12 +28,10 @@ public class NotifyPlugin : MonoBehaviour {
 
 
 	private void CancelNotifyPlugin() {
-		AndroidJavaObject localNotification = null;
-
 		// Must match the id passed to sendNotificationRepeat.
 		int        id = 211042;
 
-		localNotification = new AndroidJavaObject("jp.my.localnotifyplugin.localNotification");							//通知削除
+		AndroidJavaObject localNotification = new AndroidJavaObject("jp.my.localnotifyplugin.localNotification");							//通知削除
 		if (localNotification != null) {
 			localNotification.Call ("CancelNotification",id);
 		}

@@ -340,11 +340,6 @@ public class OpEdManager : MonoBehaviour {
 			rpUi[j].MaxSize = rplsizeNum;
 		}
 
-		//選択肢を押したらイベント・リストから次のイベント選択
-		Entity_OpSet eventDic = entityOpSet;
-
-		//選択した後の会話やパラメーターを決定
-		Entity_OpSet.Param sel = eventDic.sheets[groupNow].list[eventNow];
 		// selBtnDataNum maps the button index to the list row of the picked outcome.
 		eventNow = selBtnDataNum[selNum];       
 
@@ -425,8 +420,7 @@ public class OpEdManager : MonoBehaviour {
 			if (totalDay > Manager.mg.totalDayMax) {
 				Manager.mg.totalDayMax = totalDay;
 				Entity_TrophyList checkList = Manager.mg.entityTrophyList;
-				int j = 0;
-				for (j = 0; j < checkList.sheets[0].list.Count; j++) {
+				for (int j = 0; j < checkList.sheets[0].list.Count; j++) {
 					if (Manager.mg.totalDayMax >= checkList.sheets [0].list [j].day) {
 						break;
 					}
@@ -446,11 +440,10 @@ public class OpEdManager : MonoBehaviour {
 
 
 	private void EventNext() {
-		Entity_OpSet eventDic = entityOpSet;
-		for (var j = 0; j < eventDic.sheets[groupNow].list.Count; j++){
+		for (var j = 0; j < entityOpSet.sheets[groupNow].list.Count; j++){
 			// nextID is matched against eventID, not the list index. With no match, eventNow stays
 			// and the same event reloads.
-			if (eventDic.sheets[groupNow].list[eventNow].nextID == eventDic.sheets[groupNow].list[j].eventID) {
+			if (entityOpSet.sheets[groupNow].list[eventNow].nextID == entityOpSet.sheets[groupNow].list[j].eventID) {
 				eventNow = j;
 				break;
 			}
