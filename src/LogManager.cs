@@ -107,10 +107,10 @@ public class LogManager : MonoBehaviour {
 		// refresh their state, so the entity list must not change size afterwards.
 		if (endListWinInstFlag == false) {
 			instEndBtnObj = new GameObject[instNum];
-			RectTransform mmSprc = endListMoveObj.GetComponent<RectTransform> ();
+			RectTransform moveRect = endListMoveObj.GetComponent<RectTransform> ();
 			// The scroll content grows by one dist per extra row so that all rows stay reachable.
-			mmSprc.sizeDelta = new Vector2 (mmSprc.sizeDelta.x, 
-				mmSprc.sizeDelta.y + (instNum - 1.00f) * dist);
+			moveRect.sizeDelta = new Vector2 (moveRect.sizeDelta.x, 
+				moveRect.sizeDelta.y + (instNum - 1.00f) * dist);
 		}
 
 		for (int i = 0; i < instNum; i++) {
@@ -195,9 +195,9 @@ public class LogManager : MonoBehaviour {
 
 		if (trpWinInstFlag == false) {
 			instTrpTxtObj = new GameObject[instNum];
-			RectTransform mmSprc = trpMoveObj.GetComponent<RectTransform> ();
-			mmSprc.sizeDelta = new Vector2 (mmSprc.sizeDelta.x, 
-				mmSprc.sizeDelta.y + (instNum - 1.00f) * dist);
+			RectTransform moveRect = trpMoveObj.GetComponent<RectTransform> ();
+			moveRect.sizeDelta = new Vector2 (moveRect.sizeDelta.x, 
+				moveRect.sizeDelta.y + (instNum - 1.00f) * dist);
 		}
 
 		for (int i = 0; i < instNum; i++) {
